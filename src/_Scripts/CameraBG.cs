@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class CameraBG : MonoBehaviour {
+
+
+	// Use this for initialization
+	void Start () {
+
+        DontDestroyOnLoad(gameObject);
+    }
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
