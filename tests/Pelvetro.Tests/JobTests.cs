@@ -37,6 +37,14 @@ public class JobTests
         Scenes.Run("190");
     }
 
+    // a match with P1 at the origin, facing +z, and P2 at (x, 0, z)
+    void Duel(float x, float z)
+    {
+        Match(1, 2);
+        Place(1, 0, 0);
+        Place(2, x, z);
+    }
+
     [Fact]
     public void Boot_keeps_its_three_objects_through_every_scene()
     {
@@ -133,9 +141,7 @@ public class JobTests
     [InlineData(0, 4, false)]    // out of reach
     public void Attack_hits_an_enemy_in_reach_in_front(float x, float z, bool hit)
     {
-        Match(1, 2);
-        Place(1, 0, 0);
-        Place(2, x, z);
+        Duel(x, z);
         var attack = Log("30 P1_attack");
         Assert.Contains("sound attack", attack);
         Assert.Equal(hit, attack.Contains("sound impact"));
@@ -144,9 +150,7 @@ public class JobTests
     [Fact]
     public void Combo_inside_its_window_dashes_forward_and_hits()
     {
-        Match(1, 2);
-        Place(1, 0, 0);
-        Place(2, 0, 4.5f);
+        Duel(0, 4.5f);
         Assert.DoesNotContain("impact", Log("20 P1_attack"));
         var combo = Log("30 P1_attack");
         Assert.Contains("COMBO_ATTACK", combo);
@@ -157,9 +161,7 @@ public class JobTests
     [Fact]
     public void Damage_pushes_along_the_attackers_facing_20_percent_more_each_hit()
     {
-        Match(1, 2);
-        Place(1, 0, 0);
-        Place(2, 0, 2);
+        Duel(0, 2);
         Assert.Contains("DAMAGE", Log("30 P1_attack"));
         Scenes.Run("60");
         var first = Position(2).z - 2;
@@ -259,9 +261,7 @@ public class JobTests
     [Fact]
     public void Damage_blocks_moving_and_further_hits_but_not_jumping()
     {
-        Match(1, 2);
-        Place(1, 0, 0);
-        Place(2, 0, 2);
+        Duel(0, 2);
         Assert.Contains("sound impact", Log("20 P1_attack"));
         var combo = Log("20 P1_attack");
         Assert.Contains("COMBO_ATTACK", combo);
