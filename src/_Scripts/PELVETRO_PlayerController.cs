@@ -343,12 +343,14 @@ public  class  PELVETRO_PlayerController  :  MonoBehaviour  {
                                                if (  requested_state == PlayerState.WALK         )  return  true;
                                                if (  requested_state == PlayerState.DOUBLE_JUMP  )  return !hasDoubleJumped;
                                                break;
-                case  PlayerState.ATTACK     : if (  requested_state == PlayerState.WALK         )  return  time_in_state  >  ATTACK_STATE_TIME;
+                case  PlayerState.ATTACK     : if (  requested_state == PlayerState.STAND        )  return  time_in_state  >  ATTACK_STATE_TIME;
+                                               if (  requested_state == PlayerState.WALK         )  return  time_in_state  >  ATTACK_STATE_TIME;
                                                if (  requested_state == PlayerState.JUMP         )  return  time_in_state  >  ATTACK_STATE_TIME;
                                                if (  requested_state == PlayerState.ATTACK       )  return  time_in_state  >  ATTACK_STATE_TIME;
                                                if (  requested_state == PlayerState.COMBO_ATTACK )  return  time_in_state  >  ATTACK_TO_COMBO_TIME  &&  time_in_state  <  ATTACK_STATE_TIME;
                                                break;
-                case  PlayerState.COMBO_ATTACK:if (  requested_state == PlayerState.WALK         )  return  time_in_state  >  COMBO_ATTACK_STATE_TIME;
+                case  PlayerState.COMBO_ATTACK:if (  requested_state == PlayerState.STAND        )  return  time_in_state  >  COMBO_ATTACK_STATE_TIME;
+                                               if (  requested_state == PlayerState.WALK         )  return  time_in_state  >  COMBO_ATTACK_STATE_TIME;
                                                if (  requested_state == PlayerState.JUMP         )  return  time_in_state  >  COMBO_ATTACK_STATE_TIME;
                                                if (  requested_state == PlayerState.ATTACK       )  return  time_in_state  >  COMBO_ATTACK_STATE_TIME;
                                                break;

@@ -156,6 +156,7 @@ public class JobTests
         Assert.Contains("COMBO_ATTACK", combo);
         Assert.Contains("sound impact", combo);
         Assert.True(Position(1).z > 2);
+        Assert.Contains("STAND", Log("20"));
     }
 
     [Fact]
@@ -254,7 +255,7 @@ public class JobTests
         var late = Log("1 P1_attack");
         Assert.Contains("ATTACK", late);
         Assert.DoesNotContain("COMBO", late);
-        Scenes.Run("40");
+        Assert.Contains("STAND", Log("40"));
         Assert.Contains("WALK", Log("1 P1_X=1"));
     }
 
