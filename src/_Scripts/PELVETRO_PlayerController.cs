@@ -195,13 +195,11 @@ public  class  PELVETRO_PlayerController  :  MonoBehaviour  {
                     velocity.Set  ( 0 , 0 , 0 );
             } else { // medium speed: add friction.
                 float friction    =  current_state  !=  PlayerState.ATTACK  &&  current_state != PlayerState.COMBO_ATTACK ? GROUND_FRICTION : GROUND_FRICTION_ATTACK;
-                Vector3 friction_vec      =  velocity.normalized  *  -friction;
-                velocity_delta   +=  friction_vec;
+                velocity_delta   +=  velocity.normalized  *  -friction;
             }
             
             // compute
-            Vector3 velocity_delta_time         =  velocity_delta * Time.deltaTime;
-            velocity             =  velocity  +  velocity_delta_time;
+            velocity             +=  velocity_delta * Time.deltaTime;
 
             // change state
             if ( x_delta != 0 || y_delta != 0  ) setState ( PlayerState.WALK  );
@@ -215,13 +213,11 @@ public  class  PELVETRO_PlayerController  :  MonoBehaviour  {
                 velocity_delta *= AIR_ACCELERATION;
             }
             // friction
-            Vector3 friction  =  velocity.normalized  *  -AIR_FRICTION;
-            velocity_delta += friction;
+            velocity_delta += velocity.normalized  *  -AIR_FRICTION;
             // gravity
             velocity_delta.y -= GRAVITY;
             // compute
-            Vector3 velocity_delta_time  =  velocity_delta  *   Time.deltaTime;
-            velocity  =  velocity  +  velocity_delta_time;
+            velocity  +=  velocity_delta  *   Time.deltaTime;
 
             //switch to falling if we changed direction
             if(  velocity.y  <=  0  )  {
