@@ -6,12 +6,12 @@ using Xunit;
 // the stand-in's state is global: one test at a time
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of the game, through the scenes of examples/Play, then the rules the jobs rest on.
-public class JobTests
+// One test for each thing the game does, through the scenes of examples/Play, then the rules they rest on.
+public class GameTests
 {
     readonly StringWriter log = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(log);
         Scenes.Start();
